@@ -182,22 +182,22 @@ namespace AppServerBridge
         
         /// <summary>
         /// Any value other than DBNull must already be an object[]; anything else fails the cast
-        /// and is reported as an InvalidCastException. Only communication failures are retried
+        /// and is reported as a COMException naming InvalidCastException. Only communication failures are retried
         /// here, while a timeout is reported without a retry.
         /// </summary>
         public Object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] aux;
-            if (!(Data is DBNull))
-                aux = (object[])Data;
-            else
-            {
-                aux = new object[1];
-                aux[0] = "";
-            }
-         
+            object[] aux = null;
             try
             {
+                if (!(Data is DBNull))
+                    aux = (object[])Data;
+                else
+                {
+                    aux = new object[1];
+                    aux[0] = "";
+                }
+
                 return com.AS_DataRequest(ProviderName, aux);         
             }
             catch (System.ServiceModel.FaultException fex)
