@@ -73,7 +73,7 @@ namespace AppServerBridge.Tests
         }
 
         [Fact]
-        public void DisposeClosesTheChannelAndAbortsAFaultedOne()
+        public void DisposeClosesTheChannelAndDoesNotThrowAfterADrop()
         {
             var proxy = server.Login();
             proxy.Dispose();
