@@ -48,29 +48,30 @@ namespace AppServerBridge
         /// <summary>
         /// Reconnects by building a new channel from the stored connection values, then logs in
         /// again with the stored payload. Login result 1 is treated as failure and raised with the
-        /// server's error text. The old channel is replaced without being closed.
+        /// server's error text. Set_Appserver aborts the old channel.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 0 with no exception on a communication failure or timeout. So a
-            // failed re-login here passes silently, and the retried call that follows throws
-            // instead.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // ProgramLogin returns 0 with data 0, not an array, on a communication failure or
+            // timeout, so that failed re-login is raised with its error text too.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || Equals(g_data_out, 0))
             {
                 throw new COMException(g_Txterror);
             }
         }
 
         /// <summary>
-        /// Replaces the current channel each time it is called. The values are stored before the
-        /// channel is built, so a later reconnect uses the newest settings.
+        /// Replaces the current channel each time it is called, and aborts the one it replaces. The
+        /// values are stored before the channel is built, so a later reconnect uses the newest settings.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             var wcfClient = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA,valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = wcfClient.Channel;
         }
 
@@ -80,9 +81,9 @@ namespace AppServerBridge
 
 
         /// <summary>
-        /// A communication failure or timeout causes one reconnect and one retry. An exception from
-        /// the retry is not caught here and reaches the client unwrapped. On the retry the server
-        /// may see the update twice if the first call had already been applied.
+        /// A communication failure causes one reconnect and one retry. An exception from the retry
+        /// is not caught here and reaches the client unwrapped. A timeout reconnects but is
+        /// reported without a retry, since the server may already have applied the update.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -113,11 +114,7 @@ namespace AppServerBridge
             catch (TimeoutException tex)
             {
                 InicializaServer();
-                v_resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (v_resultado == null)
-                    return DBNull.Value;
-                else
-                    return v_resultado;
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -211,7 +208,7 @@ namespace AppServerBridge
             }
             catch (TimeoutException tex)
             {
-                // Unlike AS_ApplyUpdates, a timeout here is not retried and is reported using the
+                // Unlike AS_GetRecords, a timeout here is not retried and is reported using the
                 // fixed inactivity message.
                 throw new COMException(tex.GetType().FullName + Message);
             }
@@ -324,9 +321,9 @@ namespace AppServerBridge
             }      
         }
         /// <summary>
-        /// Login result codes come from the server. Only 1 is treated as failure by
-        /// InicializaServer. A communication failure or timeout returns 0 with the error text in
-        /// p_txtError, and p_data_out is set to 0, not an array.
+        /// Login result codes come from the server; InicializaServer treats 1 as failure. A
+        /// communication failure or timeout returns 0 with the error text in p_txtError, and
+        /// p_data_out is set to 0, not an array, which InicializaServer treats as failure too.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out,out string p_txtError)
         {
@@ -532,9 +529,10 @@ namespace AppServerBridge
         }
 
         /// <summary>
-        /// The only IComServiceProxy call besides the AS_ methods that retries. Both a
-        /// communication failure and a timeout trigger one reconnect and one rerun of the SQL. An
-        /// error from the rerun is not wrapped.
+        /// The only IComServiceProxy call besides the AS_ methods that retries. A communication
+        /// failure triggers one reconnect and one rerun of the SQL; an error from the rerun is not
+        /// wrapped. A timeout reconnects but is reported without a rerun, since the server may
+        /// already have run the SQL.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -563,10 +561,7 @@ namespace AppServerBridge
             catch (TimeoutException tex)
             {
                 InicializaServer();
-                aux = (Object[])pDataIN;
-                v = com.EjecutarSQL(aux, out aux_data_out, out pStError);
-                pDataOUT = aux_data_out;
-                return v;
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -579,8 +574,8 @@ namespace AppServerBridge
 
         /// <summary>
         /// A faulted WCF channel cannot be closed, because Close throws on it, so it is aborted
-        /// instead. Only the current channel is released here; channels replaced by Set_Appserver
-        /// are not.
+        /// instead. Only the current channel is released here; Set_Appserver aborted the ones it
+        /// replaced.
         /// </summary>
         public void Dispose()
         {

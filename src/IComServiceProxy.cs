@@ -9,6 +9,7 @@ namespace AppServerBridge
     /// </summary>
     [ComVisible(true)]
     [Guid("38857AC6-5AD0-4102-A1CB-74509BB95809")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IComServiceProxy
     {
         void Set_Appserver(string valueA, string valueB);

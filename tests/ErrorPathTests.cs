@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace AppServerBridge.Tests
@@ -17,13 +18,29 @@ namespace AppServerBridge.Tests
             using (var proxy = server.Login("marta"))
             {
                 server.Restart();
+                int count;
+                object prms = DBNull.Value, owner = null;
+                // The rerun reaches the new server logged in again: its store is empty, so it knows no provider.
+                Assert.Equal("Proveedor desconocido: r", Assert.ThrowsAny<FaultException>(() => proxy.AS_GetRecords("r", -1, out count, 0, null, ref prms, ref owner)).Message);
+            }
+        }
+
+        [Fact]
+        public void TimedOutUpdatesAreNotRunAgainButTheSessionIsRebuilt()
+        {
+            // Mono reports the dropped session as a TimeoutException, after which the server may have run the call.
+            using (var proxy = server.Login("marta"))
+            {
+                server.Restart();
                 object data;
                 string error;
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => proxy.EjecutarSQL(new object[] { "SELECT 2" }, out data, out error)).Message);
                 Assert.Equal(0, proxy.EjecutarSQL(new object[] { "SELECT 2" }, out data, out error));
                 Assert.Equal("marta", ((object[])data)[0]);
                 server.Restart();
                 int errors;
                 object owner = null;
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => proxy.AS_ApplyUpdates("r", "x", 0, out errors, ref owner)).Message);
                 Assert.Equal(DBNull.Value, proxy.AS_ApplyUpdates("r", "x", 0, out errors, ref owner));
             }
         }

@@ -12,8 +12,10 @@ namespace AppServerBridge.Tests
         public JobTests(AppServerProcess server) { this.server = server; }
 
         [Fact]
-        public void CallBeforeSet_AppserverIsCOMException()
+        public void Set_AppserverIsTheFirstSlotAfterIUnknownAndCallsBeforeItAreCOMException()
         {
+            // A native client bound to the IID calls through an IUnknown-only vtable: slots 0-2 are IUnknown's.
+            Assert.Equal(3, Marshal.GetComSlotForMethodInfo(typeof(IComServiceProxy).GetMethod("Set_Appserver")));
             Assert.Throws<COMException>(() => new ComServiceProxy().BuscarFechaServidor());
         }
 
