@@ -34,8 +34,8 @@ namespace AppServerBridge
         /// Connection arguments kept from the last Set_Appserver call, so that InicializaServer can
         /// rebuild the channel without the caller.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         public ComServiceProxy() { }
         /// <summary>
         /// Text reported to the client when a timeout or communication failure is not retried. It
@@ -52,7 +52,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin returns 0 with data 0, not an array, on a communication failure or
             // timeout, so that failed re-login is raised with its error text too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || Equals(g_data_out, 0))
@@ -65,11 +65,11 @@ namespace AppServerBridge
         /// Replaces the current channel each time it is called, and aborts the one it replaces. The
         /// values are stored before the channel is built, so a later reconnect uses the newest settings.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var wcfClient = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA,valueB);
+            g_host = host;
+            g_port = port;
+            var wcfClient = new KactusDiscovery.ServiceWrapper<IAppServerService>(host,port);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = wcfClient.Channel;
