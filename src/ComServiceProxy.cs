@@ -142,7 +142,7 @@ namespace AppServerBridge
             else
             {
                 aux = new object[1];
-                aux[0] = (object)Params;
+                aux[0] = Params;
             }
             object v;
             try
@@ -281,7 +281,7 @@ namespace AppServerBridge
             catch (CommunicationException cex)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData); ;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException tex)
             {
@@ -332,9 +332,8 @@ namespace AppServerBridge
                 // Stored before the cast and before the call, so even a login that fails is
                 // replayed on the next reconnect.
                 g_data_in = p_data_in;
-                Object[] aux = (Object[])p_data_in;
                 object[] aux_data_out;
-                int v = com.ProgramLogin(aux, out aux_data_out, out p_txtError);
+                int v = com.ProgramLogin((Object[])p_data_in, out aux_data_out, out p_txtError);
                 p_data_out = aux_data_out;
   
                 return v;
@@ -454,9 +453,8 @@ namespace AppServerBridge
         {
             try
             {              
-                object[] aux = (Object[])pArrPrograma;
                 object[] aux_data_out;
-                com.BuscarPathProgramaArreglo(aux, pStParams, pStTipUsua, pStCodUsua, out aux_data_out);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out aux_data_out);
                 pDataOUT = aux_data_out;
             }
             catch (System.ServiceModel.FaultException fex)
@@ -481,9 +479,7 @@ namespace AppServerBridge
         {
             try
             {
-                Object[] aux = (Object[])pDataIN;
-                int v = com.GenerarRMT(aux);
-                return v;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -507,8 +503,7 @@ namespace AppServerBridge
         {
             try
             {
-                 Object[] aux = (Object[])pDataIN;
-                 com.AsignaEmpresa(aux);
+                 com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -536,13 +531,11 @@ namespace AppServerBridge
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] aux;
             object[] aux_data_out;
             int v;
             try
             {
-                aux = (Object[])pDataIN;
-                v = com.EjecutarSQL(aux, out aux_data_out, out pStError);
+                v = com.EjecutarSQL((Object[])pDataIN, out aux_data_out, out pStError);
                 pDataOUT = aux_data_out;
                 return v;
             }
@@ -553,8 +546,7 @@ namespace AppServerBridge
             catch (CommunicationException cex)
             {
                 InicializaServer();
-                aux = (Object[])pDataIN;
-                v = com.EjecutarSQL(aux, out aux_data_out, out pStError);
+                v = com.EjecutarSQL((Object[])pDataIN, out aux_data_out, out pStError);
                 pDataOUT = aux_data_out;
                 return v;
             }
