@@ -5,11 +5,11 @@ using Xunit;
 
 namespace AppServerBridge.Tests
 {
-    /// <summary>One test a job, through ComServiceProxy against the stand-in app server.</summary>
-    public class JobTests : IClassFixture<AppServerProcess>
+    /// <summary>The calls a COM client makes, each tested through ComServiceProxy against the stand-in app server.</summary>
+    public class CallTests : IClassFixture<AppServerProcess>
     {
         readonly AppServerProcess server;
-        public JobTests(AppServerProcess server) { this.server = server; }
+        public CallTests(AppServerProcess server) { this.server = server; }
 
         [Fact]
         public void Set_AppserverIsTheFirstSlotAfterIUnknownAndCallsBeforeItAreCOMException()
